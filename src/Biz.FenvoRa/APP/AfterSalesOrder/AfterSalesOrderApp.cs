@@ -1,0 +1,70 @@
+using Biz.FenvoRa.BO.AfterSalesOrder;
+using Biz.FenvoRa.DAL.Common;
+using Biz.FenvoRa.Util;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Biz.FenvoRa
+{
+    namespace APP.AfterSalesOrder
+    {
+        public class AfterSalesOrderApp
+        {
+
+            public bool BatchInsert(
+                IList<BoAfterSalesOrder> main,
+                IList<BoAfterSalesOrderItem> line1)
+            {
+                List<BatchSql4MSSQL> batch_sqls = new List<BatchSql4MSSQL>();
+
+               
+                SQLBuilder sqlbuilder_main = new SQLBuilder(BoAfterSalesOrder.TABLE_NAME, null);
+                List<BatchSql4MSSQL> batch_sqls4main = main.Select(c =>
+                   sqlbuilder_main.InsertBuilder<BoAfterSalesOrder>(c)
+                  ).ToList<BatchSql4MSSQL>();
+                batch_sqls.AddRange(batch_sqls4main);
+
+
+
+                SQLBuilder sqlbuilder_line1 = new SQLBuilder(BoAfterSalesOrderItem.TABLE_NAME, null);
+                List<BatchSql4MSSQL> batch_sqls4line1 = line1.Select(c =>
+                   sqlbuilder_line1.InsertBuilder<BoAfterSalesOrderItem>(c)
+                  ).ToList<BatchSql4MSSQL>();
+                batch_sqls.AddRange(batch_sqls4line1);
+
+
+                SqlHelper db = new SqlHelper();
+                int count = db.BatchExecuteNonQuery4MSSQL(batch_sqls);
+
+                if (count >= (main.Count + line1.Count))
+                    return true;
+                else
+                    return false;
+            }
+
+            public Boolean DeleteDatasByDate(DateTime start, DateTime end)
+            {
+                string __base_sql4main = "DELETE FROM [{3}] WHERE [system_id] in (SELECT [system_id] from [{0}] WHERE [iostock_time] >= '{1}' AND [iostock_time] <= '{2}' ); ";
+                string __base_sql4line1 = "DELETE FROM [{0}] WHERE [iostock_time] >= '{1}' AND [iostock_time] <= '{2}'; ";
+
+                string sql4delete = string.Format(__base_sql4main + "\r\n" + __base_sql4line1,
+                    BoAfterSalesOrder.TABLE_NAME,
+                    start.ToString("yyyy-MM-dd HH:mm:ss"),
+                    end.ToString("yyyy-MM-dd HH:mm:ss"),
+                    BoAfterSalesOrderItem.TABLE_NAME
+                    );
+
+                SqlHelper db = new SqlHelper();
+                int count = db.ExecuteNonQuery(sql4delete);
+
+                if (count >= 0)
+                    return true;
+                else
+                    return false;
+
+            }
+
+        }
+    }
+}
