@@ -27,7 +27,7 @@ namespace Biz.FenvoRa.APP.U8Entry
         {
             string sql = string.Format("select * from [MID_BASIC_DATA_REF] where 1 = 1 AND DocType = '{0}' ", (DocType ?? string.Empty).Replace("'", "''"));
             var sqlHelper = new SqlHelper();
-            var dt = sqlHelper.ExecuteDataTable(sql);
+            var dt = sqlHelper.GetDataTable(sql);
             return dt;
         }
 

@@ -53,7 +53,7 @@ namespace Biz.FenvoRa.Jobs
                     access = shopExAccess;
                 }
 
-                IList<BoU8StockDoc> purchaseInstockDocs = new U8StockDocApp().SearchPurchase(access.GetStartDate(), access.GetEndDate());
+                IList<BoU8StockDoc> purchaseInstockDocs = new U8StockDocApp().SearchPurchase(access.GetStartDate(), access.GetEndDate(), false);
                 Logger.Info(string.Format("采购入库数据来源时间：[{0}]至[{1}]，总数：{2}", access.GetStartDate().ToString(), access.GetEndDate().ToString(), purchaseInstockDocs.Count));
                 if (purchaseInstockDocs.Count> 0)
                 {
@@ -65,7 +65,7 @@ namespace Biz.FenvoRa.Jobs
                         //重新设置入参
                         string name = string.Format("{0}其他入库单", DateTime.Now.ToString("yyyyMMddHHmmss"));
                         string memo = string.Format("生成从用友采购入库【{0}】", code);
-                        Dictionary<string, string> newParams = access.MakeUpSystemParamsWithJSON(url: "transfer.add", date: DateTime.UtcNow);
+                        Dictionary<string, string> newParams = access.MakeUpSystemParamsWithJSON(MethodName: "transfer.add", Now: DateTime.UtcNow);
                         string U8WhCode=purchaseInstockDocs.FirstOrDefault(c => c.cCode.Equals(code)).cWhCode;
                         string WhCode = string.Empty;
                         if (dtShopExU8Data.Rows.Cast<DataRow>().Where(c => c["U8Code"].ToString().Equals(U8WhCode)).Count() > 0)

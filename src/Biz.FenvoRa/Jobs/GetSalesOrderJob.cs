@@ -2,7 +2,6 @@ using Biz.FenvoRa.BO;
 using Biz.FenvoRa.BO.Common;
 using Biz.FenvoRa.BO.SaleOrder;
 using Biz.FenvoRa.DAL;
-using Biz.FenvoRa.DAL.SaleOrder;
 using Biz.FenvoRa.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,7 +1,6 @@
 using Biz.FenvoRa.APP;
 using Biz.FenvoRa.APP.U8Entry;
 using Biz.FenvoRa.BO;
-using Biz.FenvoRa.DAL.SaleOrder;
 using System;
 using System.Collections.Generic;
 using System.Text;

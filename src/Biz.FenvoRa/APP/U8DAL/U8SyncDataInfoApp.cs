@@ -61,7 +61,7 @@ namespace Biz.FenvoRa
 
             }
 
-            public Boolean BatchAddSyncDataInfo(List<BoU8SyncDataInfo> datas)
+            public Boolean BatchAddSyncDataInfo(IList<BoU8SyncDataInfo> datas)
             {
                 List<BatchSql4MSSQL> sql_datas = new List<BatchSql4MSSQL>();
                 SqlHelper db = new SqlHelper();

@@ -1,8 +1,6 @@
-using Biz.FenvoRa.APP.Order;
 using Biz.FenvoRa.BO;
 using Biz.FenvoRa.BO.AfterSalesOrder;
 using Biz.FenvoRa.BO.Common;
-using Biz.FenvoRa.BO.Order;
 using Biz.FenvoRa.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
