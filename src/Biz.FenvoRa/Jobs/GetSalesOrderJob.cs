@@ -1,3 +1,4 @@
+using Biz.FenvoRa.APP.SaleOrder;
 using Biz.FenvoRa.BO;
 using Biz.FenvoRa.BO.Common;
 using Biz.FenvoRa.BO.SaleOrder;
@@ -36,8 +37,8 @@ namespace Biz.FenvoRa.Jobs
                 BoShopExAccess shopExAccess = new BoShopExAccess();
                 Dictionary<string, string> systemParams = shopExAccess.MakeUpSystemParamsWithJSON("sales.getList", DateTime.UtcNow);
                 Dictionary<string, string> bizParams = new Dictionary<string, string>();
-                bizParams.Add("start_time", "2019-07-01 00:00:00");
-                bizParams.Add("end_time", "2019-07-01 23:59:59");
+                bizParams.Add("start_time", shopExAccess.GetStartDate().ToString("yyyy-MM-dd HH:mm:ss"));
+                bizParams.Add("end_time", shopExAccess.GetEndDate().ToString("yyyy-MM-dd HH:mm:ss"));
                 bizParams.Add("page_no", pageIndex.ToString());
                 bizParams.Add("page_size", pageSize.ToString());
                 Dictionary<string, string> allParams = PublicFunctions.ConcatNewDictionary(systemParams, bizParams);
@@ -113,6 +114,16 @@ namespace Biz.FenvoRa.Jobs
             System.Data.DataTable dt1 = new DataSetConvertor<BoSaleOrderItem>().ListToDt(boSaleOrderItems);
 
             System.Data.DataTable dt2 = new DataSetConvertor<BoSaleOrderItem>().ListToDt(oiList);
+
+            bool flag = new SalesOrderApp().BatchInsert(boSaleOrders, boSaleOrderItems);
+            if (flag)
+            {
+                Logger.Info(string.Format("销售订单-插入成功！【数据量】主：{0}|子：{1}", boSaleOrders.Count, boSaleOrderItems.Count));
+            }
+            else
+            {
+                Logger.Info("销售订单-插入失败！");
+            }
 
             Logger.Info("结束本次执行！");
         }

@@ -45,8 +45,8 @@ namespace Biz.FenvoRa
 
             public Boolean DeleteDatasByDate(DateTime start, DateTime end)
             {
-                string __base_sql4main = "DELETE FROM [{3}] WHERE [system_id] in (SELECT [system_id] from [{0}] WHERE [iostock_time] >= '{1}' AND [iostock_time] <= '{2}' ); ";
-                string __base_sql4line1 = "DELETE FROM [{0}] WHERE [iostock_time] >= '{1}' AND [iostock_time] <= '{2}'; ";
+                string __base_sql4main = "DELETE FROM [{3}] WHERE [system_id] in (SELECT [system_id] from [{0}] WHERE [aftersale_time] >= '{1}' AND [aftersale_time] <= '{2}' ); ";
+                string __base_sql4line1 = "DELETE FROM [{0}] WHERE [aftersale_time] >= '{1}' AND [aftersale_time] <= '{2}'; ";
 
                 string sql4delete = string.Format(__base_sql4main + "\r\n" + __base_sql4line1,
                     BoAfterSalesOrder.TABLE_NAME,

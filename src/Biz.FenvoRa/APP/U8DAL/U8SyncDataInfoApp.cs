@@ -39,7 +39,8 @@ namespace Biz.FenvoRa
 
                 if (check_list.Count > 0)
                 {
-                    BatchSql4MSSQL batchsql4mssql = sqlbuilder.UpdateBuilder<BoU8SyncDataInfo>(check_list.FirstOrDefault(),null,null);
+                    data.AutoID = check_list.FirstOrDefault().AutoID;
+                    BatchSql4MSSQL batchsql4mssql = sqlbuilder.UpdateBuilder<BoU8SyncDataInfo>(data,null,null);
                
                     datas.Add(batchsql4mssql);
                 }
