@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using Biz.FenvoRa.Jobs;
 using Newtonsoft.Json.Linq;
@@ -22,10 +21,6 @@ namespace Biz.FenvoRa.Tests
 
         internal static string Yesterday(string time) => DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd ") + time;
 
-        internal static string[] Rows(StandIns stand, string sql) =>
-            stand.Query(sql).Rows.Cast<System.Data.DataRow>().Select(r => string.Join("|", r.ItemArray.Select(v =>
-                v is DateTime d ? d.ToString("yyyy-MM-dd HH:mm:ss") : Convert.ToString(v, CultureInfo.InvariantCulture)))).ToArray();
-
         private static JObject Good(string bn, string lastmodify, params string[] products) => new JObject
         {
             ["goods_bn"] = bn, ["goods_name"] = "商品" + bn, ["lastmodify"] = lastmodify,
@@ -41,9 +36,9 @@ namespace Biz.FenvoRa.Tests
 
             new GetGoodsListJob().Excute();
 
-            Assert.Equal(new[] { "G1", "G2" }, Rows(stand, "SELECT goods_bn FROM SM_MID_GOOD_MAIN ORDER BY goods_bn"));
+            Assert.Equal(new[] { "G1", "G2" }, stand.Rows("SELECT goods_bn FROM SM_MID_GOOD_MAIN ORDER BY goods_bn"));
             Assert.Equal(new[] { "G1|P1|5", "G1|P2|5", "G2|P3|5" },
-                Rows(stand, "SELECT goods_bn, product_bn, store FROM SM_MID_GOOD_PRODUCT_ITEM_1 ORDER BY product_bn"));
+                stand.Rows("SELECT goods_bn, product_bn, store FROM SM_MID_GOOD_PRODUCT_ITEM_1 ORDER BY product_bn"));
         }
 
         [Fact]
@@ -53,7 +48,7 @@ namespace Biz.FenvoRa.Tests
 
             new GetGoodsListJob().Excute();
 
-            Assert.Equal(new[] { "101|101" }, Rows(stand,
+            Assert.Equal(new[] { "101|101" }, stand.Rows(
                 "SELECT COUNT(*), (SELECT COUNT(*) FROM SM_MID_GOOD_PRODUCT_ITEM_1) FROM SM_MID_GOOD_MAIN"));
         }
 
@@ -71,7 +66,7 @@ namespace Biz.FenvoRa.Tests
             new GetInOutStockJob().Excute();
 
             Assert.Equal(new[] { "1|B1|2|3", "2|B1|2|3" },
-                Rows(stand, "SELECT iostock_id, branch_bn, nums, io_type FROM SM_MID_INOUTSTOCK_DETAIL ORDER BY iostock_id"));
+                stand.Rows("SELECT iostock_id, branch_bn, nums, io_type FROM SM_MID_INOUTSTOCK_DETAIL ORDER BY iostock_id"));
         }
 
         [Fact]
@@ -89,9 +84,9 @@ namespace Biz.FenvoRa.Tests
 
             new GetSalesOrderJob().Excute();
 
-            Assert.Equal(new[] { "1001|S1", "1002|S2" }, Rows(stand, "SELECT system_id, sale_no FROM SM_MID_SALEORDER_MAIN ORDER BY system_id"));
+            Assert.Equal(new[] { "1001|S1", "1002|S2" }, stand.Rows("SELECT system_id, sale_no FROM SM_MID_SALEORDER_MAIN ORDER BY system_id"));
             Assert.Equal(new[] { "1001|P11|11", "1001|P12|12", "1002|P21|21" },
-                Rows(stand, "SELECT system_id, bn, item_id FROM SM_MID_SALEORDER_ITEM_1 ORDER BY item_id"));
+                stand.Rows("SELECT system_id, bn, item_id FROM SM_MID_SALEORDER_ITEM_1 ORDER BY item_id"));
         }
 
         [Fact]
@@ -109,10 +104,10 @@ namespace Biz.FenvoRa.Tests
             new GetAfterSalesOrderJob().Excute();
             new GetAfterSalesOrderJob().Excute();
 
-            Assert.Equal(new[] { "2001|A1|1970-01-01 00:00:00", "2002|A2|1970-01-01 00:00:00" }, Rows(stand,
+            Assert.Equal(new[] { "2001|A1|1970-01-01 00:00:00", "2002|A2|1970-01-01 00:00:00" }, stand.Rows(
                 "SELECT system_id, aftersale_no, check_time FROM SM_MID_AFTERSALE_MAIN ORDER BY system_id"));
             Assert.Equal(new[] { "2001|71|P71", "2001|72|P72", "2002|81|P81" },
-                Rows(stand, "SELECT system_id, afteritem_id, bn FROM SM_MID_AFTERSALE_ITEM_1 ORDER BY afteritem_id"));
+                stand.Rows("SELECT system_id, afteritem_id, bn FROM SM_MID_AFTERSALE_ITEM_1 ORDER BY afteritem_id"));
         }
     }
 }

@@ -2,7 +2,9 @@ using System;
 using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using Biz.FenvoRa.BO;
 using Biz.FenvoRa.Util;
 using Newtonsoft.Json.Linq;
@@ -55,7 +57,12 @@ namespace Biz.FenvoRa.Tests
 
         public int Exec(string sqlText) => new SqlHelper().ExecuteNonQuery(sqlText);
 
-        public DataTable Query(string sqlText) => new SqlHelper().GetDataTable(sqlText);
+        /// <summary>
+        /// The rows of a query, each as its values joined by "|" (times as "yyyy-MM-dd HH:mm:ss").
+        /// </summary>
+        public string[] Rows(string sqlText) =>
+            new SqlHelper().GetDataTable(sqlText).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray.Select(v =>
+                v is DateTime d ? d.ToString("yyyy-MM-dd HH:mm:ss") : Convert.ToString(v, CultureInfo.InvariantCulture)))).ToArray();
 
         public void Dispose()
         {

@@ -30,8 +30,6 @@ namespace Biz.FenvoRa.Tests
             stand.Exec("INSERT INTO MID_BASIC_DATA_REF (DocType, U8Code, ShopExCode) VALUES ('仓库', 'W1', 'B1'), ('存货', 'I1', 'P1'), ('存货', 'I2', 'P2')");
         }
 
-        private string[] Rows(string sql) => ShopExJobTests.Rows(stand, sql);
-
         /// <summary>Seeds one U8 stock document of today in RdRecord{type} / rdrecords{type}.</summary>
         private void SeedDoc(string type, int id, string code, string whCode, params (string inv, int qty)[] lines)
         {
@@ -58,7 +56,7 @@ namespace Biz.FenvoRa.Tests
             Assert.Equal("B1", transfer["branch_bn"]);
             Assert.Equal(new[] { "P1:2", "P2:3" }, Items(transfer).Select(i => i["bn"] + ":" + double.Parse((string)i["nums"], System.Globalization.CultureInfo.InvariantCulture)).ToArray());
             Assert.Equal(new[] { $"{type}|1|11|DOC1|B1|Y|Y|{transfer["doc_no"]}", $"{type}|1|12|DOC1|B1|Y|Y|{transfer["doc_no"]}" },
-                Rows("SELECT cObjectType, cRef1, cRef2, U8BlueEntryCode, ShopExBranchBn, U8EntryBackFlag, ShopExBackFlag, ShopExBackEntryCode FROM MID_DATA_SYNC_INFO ORDER BY cRef2"));
+                stand.Rows("SELECT cObjectType, cRef1, cRef2, U8BlueEntryCode, ShopExBranchBn, U8EntryBackFlag, ShopExBackFlag, ShopExBackEntryCode FROM MID_DATA_SYNC_INFO ORDER BY cRef2"));
         }
 
         [Fact]
@@ -72,7 +70,7 @@ namespace Biz.FenvoRa.Tests
             var transfer = Assert.Single(stand.ShopEx.Transfers);
             Assert.Equal("EYH1-1", transfer["branch_bn"]);
             Assert.Equal("6957115701176:1700", string.Join(",", Items(transfer).Select(i => i["bn"] + ":" + i["nums"])));
-            Assert.Equal(new[] { "08|DOC1|Y" }, Rows("SELECT cObjectType, U8BlueEntryCode, ShopExBackFlag FROM MID_DATA_SYNC_INFO"));
+            Assert.Equal(new[] { "08|DOC1|Y" }, stand.Rows("SELECT cObjectType, U8BlueEntryCode, ShopExBackFlag FROM MID_DATA_SYNC_INFO"));
         }
 
         [Fact]
@@ -84,7 +82,7 @@ namespace Biz.FenvoRa.Tests
             new CreatePurchaseOrderToShopExJob().Excute();
 
             Assert.Equal("P1", (string)Items(Assert.Single(stand.ShopEx.Transfers))[0]["bn"]);
-            Assert.Equal(new[] { "DOC1" }, Rows("SELECT U8BlueEntryCode FROM MID_DATA_SYNC_INFO"));
+            Assert.Equal(new[] { "DOC1" }, stand.Rows("SELECT U8BlueEntryCode FROM MID_DATA_SYNC_INFO"));
         }
 
         [Fact]
@@ -95,7 +93,7 @@ namespace Biz.FenvoRa.Tests
             new CreatePurchaseOrderToShopExJob().DoJob(new BoShopExAccess { BizDate = DateTime.Today, PrivateKey = "wrong" });
 
             Assert.Empty(stand.ShopEx.Transfers);
-            Assert.Empty(Rows("SELECT * FROM MID_DATA_SYNC_INFO"));
+            Assert.Empty(stand.Rows("SELECT * FROM MID_DATA_SYNC_INFO"));
         }
 
         [Fact]
@@ -106,7 +104,7 @@ namespace Biz.FenvoRa.Tests
 
             new CreateOtherOutStockToShopExJob().Excute();
 
-            var rows = Rows("SELECT cRef2, U8EntryBackFlag, ShopExBackFlag, BackMsg FROM MID_DATA_SYNC_INFO ORDER BY cRef2");
+            var rows = stand.Rows("SELECT cRef2, U8EntryBackFlag, ShopExBackFlag, BackMsg FROM MID_DATA_SYNC_INFO ORDER BY cRef2");
             Assert.Equal(2, rows.Length);
             Assert.All(rows, r => Assert.Matches(@"^1[12]\|N\|N\|.+", r));
         }
@@ -130,7 +128,7 @@ namespace Biz.FenvoRa.Tests
             Assert.True(syncApp.AddOrUpdateSyncDataInfo(Sync("11", "B1", "updated")));
             Assert.True(syncApp.AddOrUpdateSyncDataInfo(Sync("13", "B2", "added")));
             Assert.Equal(new[] { "11|B1|updated", "12|B1|second", "13|B2|added" },
-                Rows("SELECT cRef2, ShopExBranchBn, BackMsg FROM MID_DATA_SYNC_INFO ORDER BY cRef2"));
+                stand.Rows("SELECT cRef2, ShopExBranchBn, BackMsg FROM MID_DATA_SYNC_INFO ORDER BY cRef2"));
         }
 
         private void SeedShopExSalesAndReturns()
@@ -149,8 +147,8 @@ namespace Biz.FenvoRa.Tests
 
             new MakeUpU8EntryJob().Excute();
 
-            Assert.Equal(new[] { "W1" }, Rows("SELECT cWhCode FROM RdRecord32"));
-            Assert.Equal(new[] { "I1|3", "I2|3" }, Rows("SELECT cInvCode, iQuantity FROM rdrecords32 ORDER BY cInvCode")
+            Assert.Equal(new[] { "W1" }, stand.Rows("SELECT cWhCode FROM RdRecord32"));
+            Assert.Equal(new[] { "I1|3", "I2|3" }, stand.Rows("SELECT cInvCode, iQuantity FROM rdrecords32 ORDER BY cInvCode")
                 .Select(r => r.Split('|')[0] + "|" + decimal.Parse(r.Split('|')[1]).ToString("0")).ToArray());
         }
 
@@ -162,7 +160,7 @@ namespace Biz.FenvoRa.Tests
 
             new MakeUpU8EntryJob().Excute();
 
-            Assert.Empty(Rows("SELECT * FROM RdRecord32"));
+            Assert.Empty(stand.Rows("SELECT * FROM RdRecord32"));
         }
 
         [Fact]
@@ -175,7 +173,7 @@ namespace Biz.FenvoRa.Tests
             };
 
             Assert.Throws<System.Data.SqlClient.SqlException>(() => new SqlHelper().BatchExecuteNonQuery4MSSQL(batch));
-            Assert.Equal(new[] { "V1" }, Rows("SELECT cVenCode FROM Vendor"));
+            Assert.Equal(new[] { "V1" }, stand.Rows("SELECT cVenCode FROM Vendor"));
         }
     }
 }
