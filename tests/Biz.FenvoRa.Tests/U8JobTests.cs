@@ -42,10 +42,10 @@ namespace Biz.FenvoRa.Tests
         private static JArray Items(Dictionary<string, string> transfer) => JArray.Parse(transfer["items"]);
 
         [Theory]
-        [InlineData(typeof(CreatePurchaseOrderToShopExJob), "01")]
-        [InlineData(typeof(CreateOtherInStockToShopExJob), "08")]
-        [InlineData(typeof(CreateOtherOutStockToShopExJob), "09")]
-        public void StockDocJobSendsEachUnsyncedDocumentOnceAndLogsItsLines(Type jobType, string type)
+        [InlineData(typeof(CreatePurchaseOrderToShopExJob), "01", "A")]
+        [InlineData(typeof(CreateOtherInStockToShopExJob), "08", "A")]
+        [InlineData(typeof(CreateOtherOutStockToShopExJob), "09", "E")]
+        public void StockDocJobSendsEachUnsyncedDocumentOnceInItsDirectionAndLogsItsLines(Type jobType, string type, string tType)
         {
             SeedDoc(type, 1, "DOC1", "W1", ("I1", 2), ("I2", 3));
 
@@ -54,6 +54,7 @@ namespace Biz.FenvoRa.Tests
 
             var transfer = Assert.Single(stand.ShopEx.Transfers);
             Assert.Equal("B1", transfer["branch_bn"]);
+            Assert.Equal(tType, transfer["t_type"]);
             Assert.Equal(new[] { "P1:2", "P2:3" }, Items(transfer).Select(i => i["bn"] + ":" + double.Parse((string)i["nums"], System.Globalization.CultureInfo.InvariantCulture)).ToArray());
             Assert.Equal(new[] { $"{type}|1|11|DOC1|B1|Y|Y|{transfer["doc_no"]}", $"{type}|1|12|DOC1|B1|Y|Y|{transfer["doc_no"]}" },
                 stand.Rows("SELECT cObjectType, cRef1, cRef2, U8BlueEntryCode, ShopExBranchBn, U8EntryBackFlag, ShopExBackFlag, ShopExBackEntryCode FROM MID_DATA_SYNC_INFO ORDER BY cRef2"));
@@ -69,6 +70,7 @@ namespace Biz.FenvoRa.Tests
 
             var transfer = Assert.Single(stand.ShopEx.Transfers);
             Assert.Equal("EYH1-1", transfer["branch_bn"]);
+            Assert.Equal("A", transfer["t_type"]);
             Assert.Equal("6957115701176:1700", string.Join(",", Items(transfer).Select(i => i["bn"] + ":" + i["nums"])));
             Assert.Equal(new[] { "08|DOC1|Y" }, stand.Rows("SELECT cObjectType, U8BlueEntryCode, ShopExBackFlag FROM MID_DATA_SYNC_INFO"));
         }

@@ -100,7 +100,7 @@ namespace Biz.FenvoRa.Jobs
                     textParams.Add("vendor", "示例供应商");
                     textParams.Add("branch_bn", ShopExWhCode);
                     textParams.Add("delivery_cost", 0.ToString());
-                    textParams.Add("t_type", "E");
+                    textParams.Add("t_type", "A");
                     textParams.Add("memo", memo);
                     textParams.Add("confirm", "Y");
                     textParams.Add("operator", "admin");

@@ -110,7 +110,7 @@ namespace Biz.FenvoRa.Jobs
                     textParams.Add("name", "测试入库单手工");
                     textParams.Add("vendor", "示例供应商");
                     textParams.Add("branch_bn", "EYH1-1");
-                    textParams.Add("t_type", "E");
+                    textParams.Add("t_type", "A");
                     textParams.Add("memo", memo);
                     textParams.Add("confirm", "Y");
                     textParams.Add("operator", "admin");

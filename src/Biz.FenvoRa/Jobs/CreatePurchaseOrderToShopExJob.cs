@@ -82,7 +82,7 @@ namespace Biz.FenvoRa.Jobs
                         serviceParam.Add("vendor", "示例供应商");//来源，如采购入库的供应商，销售退货客户等
                         serviceParam.Add("branch_bn", WhCode);//仓库编码
                         serviceParam.Add("delivery_cost", 0.ToString());//物流费，一般1.2.3四种
-                        serviceParam.Add("t_type", "E");//单据类型：I调拨单.E出库单.F损益单.S盘点单.O移仓单.A入库单
+                        serviceParam.Add("t_type", "A");//单据类型：I调拨单.E出库单.F损益单.S盘点单.O移仓单.A入库单
                         serviceParam.Add("memo", memo);
                         serviceParam.Add("confirm", "Y");//添加后直接确认，一般都填Y
                         serviceParam.Add("operator", "admin");//操作员operator_name对应的用户名
