@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Biz.FenvoRa.BO;
 using Biz.FenvoRa.Jobs;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -53,7 +54,7 @@ namespace Biz.FenvoRa.Tests
         }
 
         [Fact]
-        public void GetInOutStockJobStoresSalesOutStockAndKeepsOneCopyWhenRunTwice()
+        public void GetInOutStockJobStoresSalesOutStockAndKeepsOneCopyWhenRunTwiceOrWhenShopExAnswersAnError()
         {
             JObject Line(string id, int ioType) => new JObject
             {
@@ -64,6 +65,7 @@ namespace Biz.FenvoRa.Tests
 
             new GetInOutStockJob().Excute();
             new GetInOutStockJob().Excute();
+            new GetInOutStockJob().DoJob(new BoShopExAccess { PrivateKey = "wrong" });
 
             Assert.Equal(new[] { "1|B1|2|3", "2|B1|2|3" },
                 stand.Rows("SELECT iostock_id, branch_bn, nums, io_type FROM SM_MID_INOUTSTOCK_DETAIL ORDER BY iostock_id"));
@@ -90,7 +92,7 @@ namespace Biz.FenvoRa.Tests
         }
 
         [Fact]
-        public void GetAfterSalesOrderJobDecodesUnsetTimesAndKeepsOneCopyWhenRunTwice()
+        public void GetAfterSalesOrderJobDecodesUnsetTimesAndKeepsOneCopyWhenRunTwiceOrWhenShopExAnswersAnError()
         {
             JObject AfterSale(string no, params string[] items) => new JObject
             {
@@ -103,6 +105,7 @@ namespace Biz.FenvoRa.Tests
 
             new GetAfterSalesOrderJob().Excute();
             new GetAfterSalesOrderJob().Excute();
+            new GetAfterSalesOrderJob().DoJob(new BoShopExAccess { PrivateKey = "wrong" });
 
             Assert.Equal(new[] { "2001|A1|1970-01-01 00:00:00", "2002|A2|1970-01-01 00:00:00" }, stand.Rows(
                 "SELECT system_id, aftersale_no, check_time FROM SM_MID_AFTERSALE_MAIN ORDER BY system_id"));

@@ -43,9 +43,6 @@ namespace Biz.FenvoRa.Jobs
                 var inOutStockApp = new InOutStockApp();
                 var accessInfo = shopExAccess == null ? new BoShopExAccess() : shopExAccess;
 
-                var deleteFlag = inOutStockApp.DeleteDatasByDate(accessInfo.GetStartDate(), accessInfo.GetEndDate());
-                Logger.Info($"【ShopEx销售出库】已删除存在的数据！Flag={ deleteFlag.ToString() }");
-
                 List<BoShopExResponseData<List<BoInOutStock>>> resutList = new List<BoShopExResponseData<List<BoInOutStock>>>();
                 StringBuilder htmlTDs = new StringBuilder(string.Empty);
                 int pageIndex = 1; int pageSize = 100; int pageCount = 1;
@@ -114,7 +111,8 @@ namespace Biz.FenvoRa.Jobs
 
                 var dt = new DataSetConvertor<BoInOutStock>().ListToDt(boInOutStockList);
 
-                var flag = inOutStockApp.BatchInsert(boInOutStockList);
+                //取数完毕后，删除时间段内已存在的数据并插入，同一事务
+                var flag = inOutStockApp.BatchInsert(boInOutStockList, accessInfo.GetStartDate(), accessInfo.GetEndDate());
                 if (flag)
                 {
                     Logger.Info($"销售出库-插入成功！数据量：{flag}");

@@ -11,13 +11,20 @@ namespace Biz.FenvoRa
     {
         public class AfterSalesOrderApp
         {
+            private const string DELETE_SQL4MAIN_BY_DATE = "DELETE FROM [{3}] WHERE [system_id] in (SELECT [system_id] from [{0}] WHERE [aftersale_time] >= '{1}' AND [aftersale_time] <= '{2}' ); ";
+            private const string DELETE_SQL4LINE1_BY_DATE = "DELETE FROM [{0}] WHERE [aftersale_time] >= '{1}' AND [aftersale_time] <= '{2}'; ";
 
+            /// <summary>
+            /// 插入数据；给出时间段时，先在同一事务中删除该时间段内已存在的数据
+            /// </summary>
             public bool BatchInsert(
                 IList<BoAfterSalesOrder> main,
-                IList<BoAfterSalesOrderItem> line1)
+                IList<BoAfterSalesOrderItem> line1, DateTime? start = null, DateTime? end = null)
             {
                 List<BatchSql4MSSQL> batch_sqls = new List<BatchSql4MSSQL>();
-
+                if (start.HasValue && end.HasValue)
+                    batch_sqls.Add(new BatchSql4MSSQL { SqlString = string.Format(DELETE_SQL4MAIN_BY_DATE + "\r\n" + DELETE_SQL4LINE1_BY_DATE, BoAfterSalesOrder.TABLE_NAME,
+                        start.Value.ToString("yyyy-MM-dd HH:mm:ss"), end.Value.ToString("yyyy-MM-dd HH:mm:ss"), BoAfterSalesOrderItem.TABLE_NAME) });
                
                 SQLBuilder sqlbuilder_main = new SQLBuilder(BoAfterSalesOrder.TABLE_NAME, null);
                 List<BatchSql4MSSQL> batch_sqls4main = main.Select(c =>
@@ -45,8 +52,8 @@ namespace Biz.FenvoRa
 
             public Boolean DeleteDatasByDate(DateTime start, DateTime end)
             {
-                string __base_sql4main = "DELETE FROM [{3}] WHERE [system_id] in (SELECT [system_id] from [{0}] WHERE [aftersale_time] >= '{1}' AND [aftersale_time] <= '{2}' ); ";
-                string __base_sql4line1 = "DELETE FROM [{0}] WHERE [aftersale_time] >= '{1}' AND [aftersale_time] <= '{2}'; ";
+                string __base_sql4main = DELETE_SQL4MAIN_BY_DATE;
+                string __base_sql4line1 = DELETE_SQL4LINE1_BY_DATE;
 
                 string sql4delete = string.Format(__base_sql4main + "\r\n" + __base_sql4line1,
                     BoAfterSalesOrder.TABLE_NAME,

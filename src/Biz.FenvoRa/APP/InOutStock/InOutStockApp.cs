@@ -11,12 +11,18 @@ namespace Biz.FenvoRa
     {
         public class InOutStockApp
         {
+            private const string DELETE_SQL_BY_DATE = "DELETE FROM [{0}] WHERE [iostock_time] >= '{1}' AND [iostock_time] <= '{2}' ";
 
+            /// <summary>
+            /// 插入数据；给出时间段时，先在同一事务中删除该时间段内已存在的数据
+            /// </summary>
             public bool BatchInsert(
-                IList<BoInOutStock> main)
+                IList<BoInOutStock> main, DateTime? start = null, DateTime? end = null)
             {
                 List<BatchSql4MSSQL> batch_sqls = new List<BatchSql4MSSQL>();
-
+                if (start.HasValue && end.HasValue)
+                    batch_sqls.Add(new BatchSql4MSSQL { SqlString = string.Format(DELETE_SQL_BY_DATE, BoInOutStock.TABLE_NAME,
+                        start.Value.ToString("yyyy-MM-dd HH:mm:ss"), end.Value.ToString("yyyy-MM-dd HH:mm:ss")) });
 
                 SQLBuilder sqlbuilder_main = new SQLBuilder(BoInOutStock.TABLE_NAME, null);
                 List<BatchSql4MSSQL> batch_sqls4main = main.Select(c =>
@@ -39,7 +45,7 @@ namespace Biz.FenvoRa
 
             public Boolean DeleteDatasByDate(DateTime start, DateTime end)
             {
-                string __base_sql = "DELETE FROM [{0}] WHERE [iostock_time] >= '{1}' AND [iostock_time] <= '{2}' ";
+                string __base_sql = DELETE_SQL_BY_DATE;
                 string sql4delete = string.Format(__base_sql,
                     BoInOutStock.TABLE_NAME,
                     start.ToString("yyyy-MM-dd HH:mm:ss"),

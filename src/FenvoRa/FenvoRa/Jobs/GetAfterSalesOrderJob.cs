@@ -36,10 +36,7 @@ namespace Biz.FenvoRa.Jobs
             {
                 #region 同步售后
 
-                //删除已存在的数据
                 BoShopExAccess shopExAccess_Exist = shopExAccess == null ? new BoShopExAccess() : shopExAccess;
-                bool flag_delete = new AfterSalesOrderApp().DeleteDatasByDate(shopExAccess_Exist.GetStartDate(), shopExAccess_Exist.GetEndDate());
-                Logger.Info(string.Format("【ShopEx售后退货】已删除存在的数据！Flag={0}", flag_delete.ToString()));
 
                 List<BoShopExResponseData<Dictionary<string, BoAfterSalesOrder>>> responseDatas = new List<BoShopExResponseData<Dictionary<string, BoAfterSalesOrder>>>();
                 int pageNumber = 1;
@@ -126,7 +123,8 @@ namespace Biz.FenvoRa.Jobs
 
                 DataTable dt_order = new DataSetConvertor<BoAfterSalesOrder>().ListToDt(orderList);
                 DataTable dt_orderItem = new DataSetConvertor<BoAfterSalesOrderItem>().ListToDt(orderItemList);
-                bool resultFlag = new AfterSalesOrderApp().BatchInsert(orderList, orderItemList);//API自己转换
+                //取数完毕后，删除已存在的数据并插入，同一事务
+                bool resultFlag = new AfterSalesOrderApp().BatchInsert(orderList, orderItemList, shopExAccess_Exist.GetStartDate(), shopExAccess_Exist.GetEndDate());//API自己转换
                 if (resultFlag)
                 {
                     Logger.Info(string.Format("售后数据-插入成功！【数据量】主：{0}|子：{1}", orderList.Count, orderItemList.Count));
