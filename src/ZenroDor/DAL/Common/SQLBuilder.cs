@@ -163,7 +163,9 @@ namespace Biz.FenvoRa.DAL.Common
                 else
                     sqlParam.Value = val;
 
-                sqlParams.Add(sqlParam);
+                //主键已在字段中时，参数已添加
+                if (!sqlParams.Any(c => c.ParameterName == sqlParam.ParameterName))
+                    sqlParams.Add(sqlParam);
             }
 
             if (!string.IsNullOrEmpty(SecondPrimaryKeyColumn))
