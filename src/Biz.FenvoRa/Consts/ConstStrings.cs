@@ -5,7 +5,7 @@ namespace Biz.FenvoRa.Consts
         /// <summary>
         /// 当前的时间戳，单位s，实际值与UTC时间误差不能超过1 小时。server_api 会对该值与UTC时间进行比较，误差大于1 小时的请求将被拒绝。
         /// </summary>
-        public const string VAR_TIMSTAMP = "timestamp";
+        public const string VAR_TIMESTAMP = "timestamp";
         /// <summary>
         /// 应用的唯一ID，不同的应用将被分配给不同的flag。
         /// </summary>

@@ -114,12 +114,12 @@ namespace Biz.FenvoRa.Jobs
 
                     string itemsSerialize = JsonConvert.SerializeObject(inOutStockItems);
                     textParams.Add("items", itemsSerialize);
-                    var sign = PublicFunctions.ConcatNewDictionary(sysParams, textParams);
+                    var requestParams = PublicFunctions.ConcatNewDictionary(sysParams, textParams);
                     string privateKey = model.PrivateKey;
-                    string response_sign = PublicFunctions.getSign(privateKey, sign.OrderBy(c => c.Key).ToList());
-                    sign.Add("sign", response_sign);
+                    string sign = PublicFunctions.getSign(privateKey, requestParams.OrderBy(c => c.Key).ToList());
+                    requestParams.Add("sign", sign);
 
-                    HttpWebResponse response = HttpRequestHelper.CreatePostHttpResponse(model.GetShopExUrl().AbsoluteUri, sign);
+                    HttpWebResponse response = HttpRequestHelper.CreatePostHttpResponse(model.GetShopExUrl().AbsoluteUri, requestParams);
 
                     #endregion
 

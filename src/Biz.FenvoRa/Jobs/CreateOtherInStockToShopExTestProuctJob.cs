@@ -120,12 +120,12 @@ namespace Biz.FenvoRa.Jobs
                     inOutStockItems.Add(new BoInOutStockItems() { bn = "6957115701176", name = "C+防溢乳垫", nums = 1700.ToString(), price = "0" });
                     string itemsSerialize = JsonConvert.SerializeObject(inOutStockItems);
                     textParams.Add("items", HttpUtility.HtmlEncode(itemsSerialize));
-                    var sign = PublicFunctions.ConcatNewDictionary(sysParams, textParams);
+                    var requestParams = PublicFunctions.ConcatNewDictionary(sysParams, textParams);
                     string privateKey = model.PrivateKey;
-                    string response_sign = PublicFunctions.getSign(privateKey, sign.OrderBy(c => c.Key).ToList());
-                    sign.Add("sign", response_sign);
+                    string sign = PublicFunctions.getSign(privateKey, requestParams.OrderBy(c => c.Key).ToList());
+                    requestParams.Add("sign", sign);
 
-                    HttpWebResponse response = HttpRequestHelper.CreatePostHttpResponse(model.GetShopExUrl().AbsoluteUri, sign);
+                    HttpWebResponse response = HttpRequestHelper.CreatePostHttpResponse(model.GetShopExUrl().AbsoluteUri, requestParams);
 
                     #endregion
 

@@ -53,12 +53,12 @@ namespace Biz.FenvoRa.Jobs
                     access = shopExAccess;
                 }
 
-                IList<BoU8StockDoc> u8OtherOutInstockDocs = new U8StockDocApp().SearchOtherOutStock(access.GetStartDate(), access.GetEndDate(), false);
-                Logger.Info(string.Format("采购入库数据来源时间：[{0}]至[{1}]，总数：{2}", access.GetStartDate().ToString(), access.GetEndDate().ToString(), u8OtherOutInstockDocs.Count));
-                if (u8OtherOutInstockDocs.Count> 0)
+                IList<BoU8StockDoc> u8OtherOutStockDocs = new U8StockDocApp().SearchOtherOutStock(access.GetStartDate(), access.GetEndDate(), false);
+                Logger.Info(string.Format("采购入库数据来源时间：[{0}]至[{1}]，总数：{2}", access.GetStartDate().ToString(), access.GetEndDate().ToString(), u8OtherOutStockDocs.Count));
+                if (u8OtherOutStockDocs.Count> 0)
                 {
                     DataTable dtShopExU8Data = new U8StockDocApp().GetU8ShopExReferenceData("仓库");
-                    var codeGroups = u8OtherOutInstockDocs.GroupBy(c => c.cCode).Select(a => a.Key);
+                    var codeGroups = u8OtherOutStockDocs.GroupBy(c => c.cCode).Select(a => a.Key);
                     foreach (var code in codeGroups)
                     {
                         #region 组块service
@@ -66,7 +66,7 @@ namespace Biz.FenvoRa.Jobs
                         string name = string.Format("{0}其他出库单", DateTime.Now.ToString("yyyyMMddHHmmss"));
                         string memo = string.Format("生成从用友其他入库【{0}】", code);
                         Dictionary<string, string> newParams = access.MakeUpSystemParamsWithJSON(MethodName: "transfer.add", Now: DateTime.UtcNow);
-                        string U8WhCode=u8OtherOutInstockDocs.FirstOrDefault(c => c.cCode.Equals(code)).cWhCode;
+                        string U8WhCode=u8OtherOutStockDocs.FirstOrDefault(c => c.cCode.Equals(code)).cWhCode;
                         string WhCode = string.Empty;
                         if (dtShopExU8Data.Rows.Cast<DataRow>().Where(c => c["U8Code"].ToString().Equals(U8WhCode)).Count() > 0)
                         {
@@ -88,7 +88,7 @@ namespace Biz.FenvoRa.Jobs
                         serviceParam.Add("operator", "admin");//操作员operator_name对应的用户名
 
                         var serviceParamItems = new List<BoInOutStockItems>();
-                        var newModelInfos = u8OtherOutInstockDocs.Where(c => c.cCode.Equals(code)).ToList();
+                        var newModelInfos = u8OtherOutStockDocs.Where(c => c.cCode.Equals(code)).ToList();
                         foreach (var model in newModelInfos)
                         {
                             serviceParamItems.Add(new BoInOutStockItems
@@ -102,13 +102,13 @@ namespace Biz.FenvoRa.Jobs
                         var items = JsonConvert.SerializeObject(serviceParamItems);
                         serviceParam.Add("items", items);
 
-                        Dictionary<string, string> serverDictiopnary = PublicFunctions.ConcatNewDictionary(newParams, serviceParam);
+                        Dictionary<string, string> serverDictionary = PublicFunctions.ConcatNewDictionary(newParams, serviceParam);
 
-                        var requestPkString = serverDictiopnary.OrderBy(c => c.Key).ToList();
-                        string sign = PublicFunctions.getSign(access.PrivateKey, requestPkString);
-                        serverDictiopnary.Add("sign", sign);
+                        var sortedParams = serverDictionary.OrderBy(c => c.Key).ToList();
+                        string sign = PublicFunctions.getSign(access.PrivateKey, sortedParams);
+                        serverDictionary.Add("sign", sign);
 
-                        HttpWebResponse httpResp = HttpRequestHelper.CreatePostHttpResponse(access.GetShopExUrl().AbsoluteUri, serverDictiopnary);
+                        HttpWebResponse httpResp = HttpRequestHelper.CreatePostHttpResponse(access.GetShopExUrl().AbsoluteUri, serverDictionary);
                         string respString = string.Empty;
                         using (Stream stream = httpResp.GetResponseStream())
                         {

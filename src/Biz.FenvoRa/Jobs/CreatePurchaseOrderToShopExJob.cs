@@ -102,13 +102,13 @@ namespace Biz.FenvoRa.Jobs
                         var items = JsonConvert.SerializeObject(serviceParamItems);
                         serviceParam.Add("items", items);
 
-                        Dictionary<string, string> serverDictiopnary = PublicFunctions.ConcatNewDictionary(newParams, serviceParam);
+                        Dictionary<string, string> serverDictionary = PublicFunctions.ConcatNewDictionary(newParams, serviceParam);
 
-                        var requestPkString = serverDictiopnary.OrderBy(c => c.Key).ToList();
-                        string sign = PublicFunctions.getSign(access.PrivateKey, requestPkString);
-                        serverDictiopnary.Add("sign", sign);
+                        var sortedParams = serverDictionary.OrderBy(c => c.Key).ToList();
+                        string sign = PublicFunctions.getSign(access.PrivateKey, sortedParams);
+                        serverDictionary.Add("sign", sign);
 
-                        HttpWebResponse httpResp = HttpRequestHelper.CreatePostHttpResponse(access.GetShopExUrl().AbsoluteUri, serverDictiopnary);
+                        HttpWebResponse httpResp = HttpRequestHelper.CreatePostHttpResponse(access.GetShopExUrl().AbsoluteUri, serverDictionary);
                         string respString = string.Empty;
                         using (Stream stream = httpResp.GetResponseStream())
                         {

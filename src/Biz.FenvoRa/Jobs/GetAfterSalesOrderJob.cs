@@ -78,9 +78,9 @@ namespace Biz.FenvoRa.Jobs
                     Logger.Info(string.Format("请求数据：{0}", content));
 
                     //根据返回的内容构建相应的类序列化反序列化
-                    JsonTextReader reader2 = new JsonTextReader(new StringReader(content));
-                    JObject content2 = (JObject)JToken.ReadFrom(reader2);
-                    JToken responseToken = content2["response"];
+                    JsonTextReader jsonReader = new JsonTextReader(new StringReader(content));
+                    JObject jsonObj = (JObject)JToken.ReadFrom(jsonReader);
+                    JToken responseToken = jsonObj["response"];
                     JObject responseTokenCount = responseToken as JObject;
 
                     Logger.Info(string.Format("当前页：{0}|数据总量：{1}", pageNumber.ToString(), responseTokenCount["count"]));

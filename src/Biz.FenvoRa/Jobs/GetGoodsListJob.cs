@@ -24,7 +24,7 @@ namespace Biz.FenvoRa.Jobs
         {
             DateTime start = DateTime.Now;
             Logger.Info("【商派商品基础数据】开始本次执行！");
-            List<BoShopExResponseData<List<BoGood>>> resutList = new List<BoShopExResponseData<List<BoGood>>>();
+            List<BoShopExResponseData<List<BoGood>>> resultList = new List<BoShopExResponseData<List<BoGood>>>();
             StringBuilder htmlTDs = new StringBuilder(string.Empty);
             int pageIndex = 1; int pageSize = 100; int pageCount = 1;
             while (pageIndex <= pageCount)
@@ -71,18 +71,18 @@ namespace Biz.FenvoRa.Jobs
                     }
 
                     var tempList = respDataObject.list.Select(c => c.products.Select(p => p.goods_bn = c.goods_bn).ToList()).ToList();
-                    resutList.Add(respDataObject);
+                    resultList.Add(respDataObject);
                 };
 
                 pageIndex++;
             }
 
-            Logger.Info(string.Format("获取数据完毕：页数{0}", resutList.Count));
+            Logger.Info(string.Format("获取数据完毕：页数{0}", resultList.Count));
 
             #region 解析并组织数据
-            Logger.Info(string.Format("数据：{0}", resutList));
+            Logger.Info(string.Format("数据：{0}", resultList));
             // bo_good bo_product
-            var GoodClassList = resutList.Select(c => c.list).ToList();
+            var GoodClassList = resultList.Select(c => c.list).ToList();
             var GoodList = new List<BoGood>();
             var ProductList = new List<BoProduct>();
             foreach (var data in GoodClassList)

@@ -43,7 +43,7 @@ namespace Biz.FenvoRa.Jobs
                 var inOutStockApp = new InOutStockApp();
                 var accessInfo = shopExAccess == null ? new BoShopExAccess() : shopExAccess;
 
-                List<BoShopExResponseData<List<BoInOutStock>>> resutList = new List<BoShopExResponseData<List<BoInOutStock>>>();
+                List<BoShopExResponseData<List<BoInOutStock>>> resultList = new List<BoShopExResponseData<List<BoInOutStock>>>();
                 StringBuilder htmlTDs = new StringBuilder(string.Empty);
                 int pageIndex = 1; int pageSize = 100; int pageCount = 1;
                 Logger.Info("【ShopEx销售出库】开始获取第一页！");
@@ -94,15 +94,15 @@ namespace Biz.FenvoRa.Jobs
                             pageCount = respDataObject.count % pageSize == 0 ? respDataObject.count / pageSize : respDataObject.count / pageSize + 1;
                         }
 
-                        resutList.Add(respDataObject);
+                        resultList.Add(respDataObject);
                     };
 
                     pageIndex++;
                 }
 
-                Logger.Info(string.Format("获取数据完毕：页数{0}", resutList.Count));
+                Logger.Info(string.Format("获取数据完毕：页数{0}", resultList.Count));
 
-                var objList = resutList.Select(c => c.lists).ToList();
+                var objList = resultList.Select(c => c.lists).ToList();
                 var boInOutStockList = new List<BoInOutStock>();
                 foreach (var objs in objList)
                 {

@@ -60,9 +60,9 @@ namespace Biz.FenvoRa.Jobs
                     var reader = new JsonTextReader(new System.IO.StringReader(resultData));
                     JObject jsonObj = (JObject)JToken.ReadFrom(reader);
                     var responseObj = jsonObj["response"];
-                    var errResponseObj = responseObj as JObject;
-                    Logger.Info(string.Format("当前页：{0}|数据总量：{1}", pageIndex.ToString(), errResponseObj["count"].ToString()));
-                    if (errResponseObj["count"].ToString() == "0") //没有数据了
+                    var responseJObject = responseObj as JObject;
+                    Logger.Info(string.Format("当前页：{0}|数据总量：{1}", pageIndex.ToString(), responseJObject["count"].ToString()));
+                    if (responseJObject["count"].ToString() == "0") //没有数据了
                     {
                         break;
                     }

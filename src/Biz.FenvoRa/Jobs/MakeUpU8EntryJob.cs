@@ -15,13 +15,13 @@ namespace Biz.FenvoRa.Jobs
     {
         public void Excute()
         {
-            DateTime TimeArchiveStart = DateTime.Now;
+            DateTime startTime = DateTime.Now;
 
             DoJob();
 
-            DateTime TimeArchiveEnd = DateTime.Now;
+            DateTime endTime = DateTime.Now;
 
-            Logger.Info(string.Format("【生成用友销售出库单】本次执行时间（秒）：{0}", (TimeArchiveEnd - TimeArchiveStart).TotalSeconds));
+            Logger.Info(string.Format("【生成用友销售出库单】本次执行时间（秒）：{0}", (endTime - startTime).TotalSeconds));
         }
 
         public void DoJob(BoShopExAccess ShopExAccess = null)

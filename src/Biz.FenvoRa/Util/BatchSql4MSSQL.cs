@@ -17,6 +17,6 @@ namespace Biz.FenvoRa.Util
         /// Gets or sets the SQL parameters.
         /// </summary>
         /// <value>The SQL parameters.</value>
-        public SqlParameter[] SqlPrams { get; set; }
+        public SqlParameter[] SqlParams { get; set; }
     }
 }

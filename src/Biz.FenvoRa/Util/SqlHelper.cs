@@ -80,7 +80,7 @@ namespace Biz.FenvoRa.Util
                         {
                             using (var cmd = new SqlCommand(batchSql.SqlString, conn, tran))
                             {
-                                if (batchSql.SqlPrams != null) cmd.Parameters.AddRange(batchSql.SqlPrams);
+                                if (batchSql.SqlParams != null) cmd.Parameters.AddRange(batchSql.SqlParams);
                                 count += cmd.ExecuteNonQuery();
                                 cmd.Parameters.Clear();
                             }

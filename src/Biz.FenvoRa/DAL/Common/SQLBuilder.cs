@@ -68,11 +68,11 @@ namespace Biz.FenvoRa.DAL.Common
 
             string sqlStr = @"INSERT INTO [{0}]({1}) VALUES({2});";
 
-            string sqlColumns = DataBaseColumns.Select(c => c.Key).Aggregate((archive, current) => archive + "," + current); //数据字段
+            string sqlColumns = DataBaseColumns.Select(c => c.Key).Aggregate((joined, current) => joined + "," + current); //数据字段
 
             var _paramColumns = DataBaseColumns.Select(c => "@" + c.Key); //参数形式数据字段
 
-            string paramColumns = _paramColumns.Aggregate((archive, current) => archive + "," + current);
+            string paramColumns = _paramColumns.Aggregate((joined, current) => joined + "," + current);
 
             List<SqlParameter> sqlParams = new List<SqlParameter>();
             string[] colstr = sqlColumns.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
@@ -100,7 +100,7 @@ namespace Biz.FenvoRa.DAL.Common
 
 
             batchSql.SqlString = string.Format(sqlStr, TableName, sqlColumns, paramColumns);
-            batchSql.SqlPrams = sqlParams.ToArray();
+            batchSql.SqlParams = sqlParams.ToArray();
 
             return batchSql;
         }
@@ -190,7 +190,7 @@ namespace Biz.FenvoRa.DAL.Common
             #endregion
 
             batch.SqlString = string.Format(sqlStr, TableName, paramColumns, sb.ToString());
-            batch.SqlPrams = sqlParams.ToArray();
+            batch.SqlParams = sqlParams.ToArray();
             return batch;
         }
 
