@@ -115,8 +115,7 @@ namespace Biz.FenvoRa.Jobs
                     string itemsSerialize = JsonConvert.SerializeObject(inOutStockItems);
                     textParams.Add("items", itemsSerialize);
                     var requestParams = PublicFunctions.ConcatNewDictionary(sysParams, textParams);
-                    string privateKey = model.PrivateKey;
-                    string sign = PublicFunctions.getSign(privateKey, requestParams.OrderBy(c => c.Key).ToList());
+                    string sign = PublicFunctions.getSign(model.PrivateKey, requestParams.OrderBy(c => c.Key).ToList());
                     requestParams.Add("sign", sign);
 
                     HttpWebResponse response = HttpRequestHelper.CreatePostHttpResponse(model.GetShopExUrl().AbsoluteUri, requestParams);
@@ -136,8 +135,7 @@ namespace Biz.FenvoRa.Jobs
                     }
                     else
                     {
-                        IList<BoU8SyncDataInfo> list = new List<BoU8SyncDataInfo>();
-                        list = U8SyncDataInfoApp.MakeUpSyncDataInfoLists("08", ShopExWhCode, items, returnEntity);
+                        IList<BoU8SyncDataInfo> list = U8SyncDataInfoApp.MakeUpSyncDataInfoLists("08", ShopExWhCode, items, returnEntity);
 
                         ///写日志
                         bool result = new U8SyncDataInfoApp().BatchAddSyncDataInfo(list);

@@ -88,7 +88,6 @@ namespace Biz.FenvoRa.Jobs
                     #region 准备发送给商派
 
 
-                    string name = string.Format("其他入库{0}", DateTime.Now.ToString("yyyyMMddHHmmss"));
                     string memo = string.Format("基于用友其他入库单{0}", code);
 
                     /*** 开始向商派发送数据 ***/
@@ -121,8 +120,7 @@ namespace Biz.FenvoRa.Jobs
                     string itemsSerialize = JsonConvert.SerializeObject(inOutStockItems);
                     textParams.Add("items", HttpUtility.HtmlEncode(itemsSerialize));
                     var requestParams = PublicFunctions.ConcatNewDictionary(sysParams, textParams);
-                    string privateKey = model.PrivateKey;
-                    string sign = PublicFunctions.getSign(privateKey, requestParams.OrderBy(c => c.Key).ToList());
+                    string sign = PublicFunctions.getSign(model.PrivateKey, requestParams.OrderBy(c => c.Key).ToList());
                     requestParams.Add("sign", sign);
 
                     HttpWebResponse response = HttpRequestHelper.CreatePostHttpResponse(model.GetShopExUrl().AbsoluteUri, requestParams);
@@ -142,8 +140,7 @@ namespace Biz.FenvoRa.Jobs
                     }
                     else
                     {
-                        IList<BoU8SyncDataInfo> list = new List<BoU8SyncDataInfo>();
-                        list = U8SyncDataInfoApp.MakeUpSyncDataInfoLists("08", ShopExWhCode, items, returnEntity);
+                        IList<BoU8SyncDataInfo> list = U8SyncDataInfoApp.MakeUpSyncDataInfoLists("08", ShopExWhCode, items, returnEntity);
 
                         ///写日志
                         bool result = new U8SyncDataInfoApp().BatchAddSyncDataInfo(list);

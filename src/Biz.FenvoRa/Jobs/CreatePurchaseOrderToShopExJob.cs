@@ -124,8 +124,7 @@ namespace Biz.FenvoRa.Jobs
                         }
                         else
                         {
-                            var syncDataInfos = new List<BoU8SyncDataInfo>();
-                            syncDataInfos = U8SyncDataInfoApp.MakeUpSyncDataInfoLists("01", WhCode, newModelInfos, respData);
+                            var syncDataInfos = U8SyncDataInfoApp.MakeUpSyncDataInfoLists("01", WhCode, newModelInfos, respData);
 
                             var isBatchedAdded = new U8SyncDataInfoApp().BatchAddSyncDataInfo(syncDataInfos);
                             if (isBatchedAdded)

@@ -121,8 +121,6 @@ namespace Biz.FenvoRa.Jobs
                     }
                 }
 
-                DataTable dt_order = new DataSetConvertor<BoAfterSalesOrder>().ListToDt(orderList);
-                DataTable dt_orderItem = new DataSetConvertor<BoAfterSalesOrderItem>().ListToDt(orderItemList);
                 //取数完毕后，删除已存在的数据并插入，同一事务
                 bool resultFlag = new AfterSalesOrderApp().BatchInsert(orderList, orderItemList, shopExAccess_Exist.GetStartDate(), shopExAccess_Exist.GetEndDate());//API自己转换
                 if (resultFlag)

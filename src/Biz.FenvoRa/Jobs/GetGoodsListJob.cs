@@ -22,10 +22,8 @@ namespace Biz.FenvoRa.Jobs
     {
         public void Excute()
         {
-            DateTime start = DateTime.Now;
             Logger.Info("【商派商品基础数据】开始本次执行！");
             List<BoShopExResponseData<List<BoGood>>> resultList = new List<BoShopExResponseData<List<BoGood>>>();
-            StringBuilder htmlTDs = new StringBuilder(string.Empty);
             int pageIndex = 1; int pageSize = 100; int pageCount = 1;
             while (pageIndex <= pageCount)
             {
@@ -70,7 +68,7 @@ namespace Biz.FenvoRa.Jobs
                         pageCount = respDataObject.count % pageSize == 0 ? respDataObject.count / pageSize : respDataObject.count / pageSize + 1;
                     }
 
-                    var tempList = respDataObject.list.Select(c => c.products.Select(p => p.goods_bn = c.goods_bn).ToList()).ToList();
+                    respDataObject.list.Select(c => c.products.Select(p => p.goods_bn = c.goods_bn).ToList()).ToList();
                     resultList.Add(respDataObject);
                 };
 

@@ -44,7 +44,6 @@ namespace Biz.FenvoRa.Jobs
                 var accessInfo = shopExAccess == null ? new BoShopExAccess() : shopExAccess;
 
                 List<BoShopExResponseData<List<BoInOutStock>>> resultList = new List<BoShopExResponseData<List<BoInOutStock>>>();
-                StringBuilder htmlTDs = new StringBuilder(string.Empty);
                 int pageIndex = 1; int pageSize = 100; int pageCount = 1;
                 Logger.Info("【ShopEx销售出库】开始获取第一页！");
                 while (pageIndex <= pageCount)
@@ -108,8 +107,6 @@ namespace Biz.FenvoRa.Jobs
                 {
                     boInOutStockList.AddRange(objs.ToList());
                 }
-
-                var dt = new DataSetConvertor<BoInOutStock>().ListToDt(boInOutStockList);
 
                 //取数完毕后，删除时间段内已存在的数据并插入，同一事务
                 var flag = inOutStockApp.BatchInsert(boInOutStockList, accessInfo.GetStartDate(), accessInfo.GetEndDate());

@@ -24,7 +24,6 @@ namespace Biz.FenvoRa.Jobs
             Logger.Info("【商派销售订单】开始本次执行！");
 
             List<BoShopExResponseData<Dictionary<string, BoSaleOrder>>> list = new List<BoShopExResponseData<Dictionary<string, BoSaleOrder>>>();
-            StringBuilder responseStrBuilder = new StringBuilder(string.Empty);
 
             #region 接收数据
             int pageIndex = 1;
@@ -52,9 +51,6 @@ namespace Biz.FenvoRa.Jobs
                 {
                     System.IO.StreamReader sReader = new System.IO.StreamReader(responseStream, Encoding.UTF8);
                     string resultData = sReader.ReadToEnd();
-                    responseStrBuilder.Append(resultData);
-                    responseStrBuilder.Append("\r\n");
-
                     if (string.IsNullOrWhiteSpace(resultData)) throw new Exception("empty response data");
 
                     var reader = new JsonTextReader(new System.IO.StringReader(resultData));
@@ -87,33 +83,18 @@ namespace Biz.FenvoRa.Jobs
 
             List<Dictionary<string, BoSaleOrder>> res = list.Select(c => c.lists).ToList();
 
-            List<BoSaleOrder> oList = new List<BoSaleOrder>();
-            List<BoSaleOrderItem> oiList = new List<BoSaleOrderItem>();
-
             List<BoSaleOrder> boSaleOrders = new List<BoSaleOrder>();
             List<BoSaleOrderItem> boSaleOrderItems = new List<BoSaleOrderItem>();
             foreach (var item in res)
             {
                 boSaleOrders.AddRange(item.Values.ToList());
 
-                var boSaleOrders1 = item.Values.Where(c => c.shop_name == "D1-天猫易优家旗舰店").ToList();
-                oList.AddRange(boSaleOrders1);
-
                 List<List<BoSaleOrderItem>> _list = item.Values.Select(c => c.sale_items.Values.ToList()).ToList();
                 foreach (var item1 in _list)
                 {
                     boSaleOrderItems.AddRange(item1);
                 }
-                foreach (var item1 in boSaleOrders1)
-                {
-                    oiList.AddRange((item1.sale_items.Values.ToList()));
-                }
             }
-
-            System.Data.DataTable dt = new DataSetConvertor<BoSaleOrder>().ListToDt(boSaleOrders);
-            System.Data.DataTable dt1 = new DataSetConvertor<BoSaleOrderItem>().ListToDt(boSaleOrderItems);
-
-            System.Data.DataTable dt2 = new DataSetConvertor<BoSaleOrderItem>().ListToDt(oiList);
 
             bool flag = new SalesOrderApp().BatchInsert(boSaleOrders, boSaleOrderItems);
             if (flag)

@@ -30,7 +30,6 @@ namespace Biz.FenvoRa.Jobs
 
             try
             {
-                string sReuslt = string.Empty; //记录每条成功信息
                 BoShopExAccess shopExAccess = (ShopExAccess == null) ? new BoShopExAccess() : ShopExAccess; //获取配置文件中需要执行的日期数据
 
                 #region 是否存在存货维护
@@ -56,8 +55,7 @@ namespace Biz.FenvoRa.Jobs
 
                 foreach (string branch in branches)
                 { 
-                    string result = app.CreateU8Entry(shopExAccess.GetStartDate(), shopExAccess.GetEndDate(), shopExAccess.GetStartDate(), branch);
-                    sReuslt = sReuslt + result + "\r\n";
+                    app.CreateU8Entry(shopExAccess.GetStartDate(), shopExAccess.GetEndDate(), shopExAccess.GetStartDate(), branch);
                 }
 
 

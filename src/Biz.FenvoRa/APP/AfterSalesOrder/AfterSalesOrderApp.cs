@@ -52,10 +52,7 @@ namespace Biz.FenvoRa
 
             public Boolean DeleteDatasByDate(DateTime start, DateTime end)
             {
-                string __base_sql4main = DELETE_SQL4MAIN_BY_DATE;
-                string __base_sql4line1 = DELETE_SQL4LINE1_BY_DATE;
-
-                string sql4delete = string.Format(__base_sql4main + "\r\n" + __base_sql4line1,
+                string sql4delete = string.Format(DELETE_SQL4MAIN_BY_DATE + "\r\n" + DELETE_SQL4LINE1_BY_DATE,
                     BoAfterSalesOrder.TABLE_NAME,
                     start.ToString("yyyy-MM-dd HH:mm:ss"),
                     end.ToString("yyyy-MM-dd HH:mm:ss"),

@@ -45,8 +45,7 @@ namespace Biz.FenvoRa
 
             public Boolean DeleteDatasByDate(DateTime start, DateTime end)
             {
-                string __base_sql = DELETE_SQL_BY_DATE;
-                string sql4delete = string.Format(__base_sql,
+                string sql4delete = string.Format(DELETE_SQL_BY_DATE,
                     BoInOutStock.TABLE_NAME,
                     start.ToString("yyyy-MM-dd HH:mm:ss"),
                     end.ToString("yyyy-MM-dd HH:mm:ss")
