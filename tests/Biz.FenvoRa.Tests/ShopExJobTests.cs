@@ -8,7 +8,7 @@ using Xunit;
 namespace Biz.FenvoRa.Tests
 {
     /// <summary>
-    /// J1-J4: the jobs that fetch from ShopEx into the middle tables, over their default window (yesterday).
+    /// The jobs that fetch from ShopEx into the middle tables, over their default window (yesterday).
     /// </summary>
     [Collection("stand-ins")]
     public class ShopExJobTests

@@ -13,7 +13,7 @@ using Xunit;
 namespace Biz.FenvoRa.Tests
 {
     /// <summary>
-    /// J5-J10: the jobs and calls on the U8 side, over their default windows.
+    /// The jobs and calls on the U8 side, over their default windows.
     /// </summary>
     [Collection("stand-ins")]
     public class U8JobTests
